@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web;
+
+namespace VelneVel.Models
+{
+    public class ConnectionManager
+    {
+        SqlConnection con = null;
+
+        /// <summary>
+        /// constructor creates the connection; it is opened on first use
+        /// </summary>
+        public ConnectionManager()
+        {
+            con = new SqlConnection(@"Data Source=(localdb)\Projects;Initial Catalog=VelneVel;Integrated Security=True");
+        }
+        /// <summary>
+        /// command text to be executed
+        /// </summary>
+        private string _command;
+
+        public string Command
+        {
+            get { return _command; }
+            set { _command = value; }
+        }
+        /// <summary>
+        /// execute insert update and delete query
+        /// </summary>
+        public bool ExecuteInsertUpdateAndDelete()
+        {
+            return ExecuteInsertUpdateAndDelete(new SqlParameter[0]);
+        }
+        /// <summary>
+        /// execute insert update and delete query with parameters
+        /// </summary>
+        public bool ExecuteInsertUpdateAndDelete(params SqlParameter[] parameters)
+        {
+            SqlCommand cmd = new SqlCommand(Command, con);
+            if (parameters != null)
+            {
+                cmd.Parameters.AddRange(parameters);
+            }
+            if (ConnectionState.Closed == con.State)
+            {
+                con.Open();
+            }
+            int n = cmd.ExecuteNonQuery();
+            if (n > 0)
+                return true;
+            else
+                return false;
+        }
+    }
+}
