@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
@@ -14,7 +15,7 @@ namespace VelneVel.Models
         /// </summary>
         public ConnectionManager()
         {
-            con = new SqlConnection(@"Data Source=(localdb)\Projects;Initial Catalog=VelneVel;Integrated Security=True");
+            con = new SqlConnection(ConfigurationManager.ConnectionStrings["VelneVel"].ConnectionString);
         }
         /// <summary>
         /// command text to be executed

@@ -14,10 +14,7 @@ namespace VelneVel.Models
             System.Net.Mail.MailAddress fromAddress = new System.Net.Mail.MailAddress("sender@mail.example");
             System.Net.Mail.MailAddress toAddress = new System.Net.Mail.MailAddress(SendTo);
             NetworkCredential authentication = new NetworkCredential("sender@mail.example", "YOUR_SMTP_PASSWORD");
-            smtp.EnableSsl = true;
             smtp.UseDefaultCredentials = false;
-            smtp.Host = "smtp.gmail.com";
-            smtp.Port = 587;
             smtp.Credentials = authentication;
             message.Sender = fromAddress;
             message.Subject = Subject;

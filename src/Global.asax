@@ -1,0 +1,1 @@
+<%@ Application Inherits="VelneVel.MvcApplication" Language="C#" %>
