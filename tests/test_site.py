@@ -59,8 +59,14 @@ def test_contact_is_stored_and_mailed():
     mails = [email.message_from_binary_file(open(os.path.join(DATA, 'mail', 'new', f), 'rb')) for f in os.listdir(os.path.join(DATA, 'mail', 'new'))]
     body = [m.get_payload() for m in mails if m['To'] == address][0]
     assert 'Amina' in body and '0456' in body and 'Two seats' in body
+    assert 'mail not send' in get('/Home/ContactUs', {'name': 'Amina', 'email': address + ' x', 'mob': '0456', 'msg': 'm'})[1]
+    assert rows('select name from contact where email = ?', address + ' x') == [('Amina',)]
 
 
 def test_unhandled_error_shows_error_view():
-    status, page = get('/Home/ContactUs', {'name': 'Amina', 'email': 'no address', 'mob': '1', 'msg': 'm'})
+    rows('alter table cto rename to cto_away')
+    try:
+        status, page = get('/Home/Haj', {'email': 'a@visitor.example', 'mob': '1'})
+    finally:
+        rows('alter table cto_away rename to cto')
     assert status == 500 and '<h1>Error</h1>' in page

@@ -11,7 +11,7 @@ namespace VelneVel.Models
         SqlConnection con = null;
 
         /// <summary>
-        /// constructor creates the connection; it is opened on first use
+        /// constructor creates the connection; it is opened for each command and closed after it
         /// </summary>
         public ConnectionManager()
         {
@@ -48,7 +48,16 @@ namespace VelneVel.Models
             {
                 con.Open();
             }
-            int n = cmd.ExecuteNonQuery();
+            int n;
+            try
+            {
+                n = cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                cmd.Dispose();
+                con.Close();
+            }
             if (n > 0)
                 return true;
             else
