@@ -27,7 +27,6 @@ namespace VelneVel.Controllers
         public ActionResult ContactUs(string name, string email, string mob, string msg)
         {
             EmailSender emailSender = new EmailSender();
-            string SendTo = email;
             string Subject = "Message From Sample Web Studio";
             string Body = "Hello !  Name is : "+name+", Email : "+email+", Mobile : "+mob+", and Msg : "+msg;
             
@@ -39,7 +38,7 @@ namespace VelneVel.Controllers
                 new SqlParameter("@msg", msg ?? ""),
                 new SqlParameter("@date", System.DateTime.Now.ToString())))
             {
-                if (emailSender.SendEmail(SendTo, Body, Subject))
+                if (emailSender.SendEmail(email, Body, Subject))
                 {
                     ViewBag.res = "Thanks! for contacting.";
                 }
